@@ -126,7 +126,7 @@ public class AndroidLoader : MonoBehaviour
 	  		var wy = 0f;
 	  		// Fits the texture inside the screen: for a texture narrower than the screen, the
 	  		// height fills it, otherwise the width does.
-	  		if(textureAspect < _aspect)
+	  		if(textureAspect > _aspect)
 	  		{
 	    		wx = Screen.width;
 	    		wy = 1.0F * Screen.width / texture.width * texture.height;
