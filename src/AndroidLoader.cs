@@ -53,6 +53,8 @@ public class AndroidLoader : MonoBehaviour
 		yield return null;
 		for(int i = 0; i < _splashTextures.Length; ++i)
 		{
+	  		if(fileNames[i] == null)
+	  			continue;
 	  		WWW www = new WWW(fileNames[i]);
 	  		yield return www;
 	  		if(www.error != null)

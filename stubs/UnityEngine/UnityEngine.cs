@@ -195,9 +195,10 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
+			ArgumentNullException.ThrowIfNull(url);
 			try
 			{
-				bytes = Load(url ?? throw new ArgumentNullException(nameof(url)));
+				bytes = Load(url);
 			}
 			catch (Exception e)
 			{
