@@ -37,16 +37,16 @@ public class XMLParser {
 			attrStr				= attrStr.Trim();
 			// Splits on single spaces, so attribute values must have no spaces; each value loses
 			// its first and last character, taken as quotes.
-			var pairs			= attrStr.Split(" "[0]);
+			var pairs			= attrStr.Split(' ');
 			for(var i = 0; i < pairs.Length; ++i)
 			{
-				var attribs 		= pairs[i].ToString();
+				var attribs 		= pairs[i];
 				// Drops the '/' token of a self-closing tag written as "<logo ... />".
 				if(attribs != "/")
 				{
-					var pair		= (UnityScript.Lang.Array)attribs.Split("="[0]);
-					var attr		= pair[0].ToString();
-					var value		= pair[1].ToString();
+					var pair		= attribs.Split('=');
+					var attr		= pair[0];
+					var value		= pair[1];
 					attributesList[attr]	= value.Substring(1, value.Length - 2);
 				}
 			}

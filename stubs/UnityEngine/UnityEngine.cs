@@ -251,8 +251,6 @@ namespace UnityScript.Lang
 	{
 		private readonly List<object> _items = new();
 
-		public object this[int index] => _items[index];
-
 		public void Push(object item) { _items.Add(item); }
 
 		public System.Array ToBuiltin(Type type)
@@ -260,14 +258,6 @@ namespace UnityScript.Lang
 			var builtin = System.Array.CreateInstance(type, _items.Count);
 			((ICollection)_items).CopyTo(builtin, 0);
 			return builtin;
-		}
-
-		public static implicit operator Array(System.Array items)
-		{
-			var array = new Array();
-			foreach (var item in items)
-				array.Push(item);
-			return array;
 		}
 	}
 }
