@@ -11,12 +11,11 @@ public class XMLParser {
     public virtual System.Collections.Hashtable[] ParseString (string aXMLString){
 		UnityScript.Lang.Array list	= new UnityScript.Lang.Array();
 		aXMLString					= RemoveXMLHeaderTag(aXMLString);
-		System.Collections.Hashtable hash	= GetElementAttributes(aXMLString, "logo_settings");
-		list.Push(hash);
+		list.Push(GetElementAttributes(aXMLString, "logo_settings"));
 		aXMLString					= RemoveSystemTag(aXMLString);
-        for(System.Collections.Hashtable hashes	= GetElementAttributes(aXMLString, "logo"); hashes != null; hashes = GetElementAttributes(aXMLString, "logo"))
+        for(System.Collections.Hashtable logoAttributes	= GetElementAttributes(aXMLString, "logo"); logoAttributes != null; logoAttributes = GetElementAttributes(aXMLString, "logo"))
         {
-			list.Push(hashes);
+			list.Push(logoAttributes);
 			aXMLString				= RemoveBodyTag(aXMLString);
         }
 		return (System.Collections.Hashtable[])list.ToBuiltin(typeof(System.Collections.Hashtable));
@@ -32,8 +31,8 @@ public class XMLParser {
 		{
 			var attributesList	= new System.Collections.Hashtable();
 			// Skips '<', the name and the space after it.
-			var l				= startTagPos + 2 + aElementName.Length;
-			var attrStr			= aXMLString.Substring( l, tagEndPos - l );
+			var attributesStart	= startTagPos + 2 + aElementName.Length;
+			var attrStr			= aXMLString.Substring( attributesStart, tagEndPos - attributesStart );
 			attrStr				= attrStr.Trim();
 			// Splits on single spaces, so attribute values must have no spaces; each value loses
 			// its first and last character, taken as quotes.
