@@ -32,7 +32,7 @@ public class AndroidLoader : MonoBehaviour
 		yield return www;
 		XMLParser	xmlParser	= new XMLParser();
 		Hashtable[]	tagsList	= xmlParser.ParseString(www.text);
-        string[]	imagesList	= new string[3];
+        string[]	imagesList	= new string[_splashTextures.Length];
 		// Starts at 1 because ParseString puts the logo_settings root attributes at index 0.
 		for(int j = 1; j < tagsList.Length; ++j)
 		{
